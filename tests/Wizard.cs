@@ -100,6 +100,13 @@ namespace webSetup.Tests
 			}
 		}
 
+		public static Form GoToSqlConn()
+		{
+			Check(StartUp.myForm_License, "checkBox_OK");
+			Click(StartUp.myForm_License, "button_Next");
+			return StartUp.myForm_SqlConn;
+		}
+
 		public string NewDir(string name)
 		{
 			return Directory.CreateDirectory(Path.Combine(TempDir, name)).FullName;

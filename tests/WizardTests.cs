@@ -204,13 +204,6 @@ namespace webSetup.Tests
 			return ldf;
 		}
 
-		static Form GoToSqlConn()
-		{
-			Check(StartUp.myForm_License, "checkBox_OK");
-			Click(StartUp.myForm_License, "button_Next");
-			return StartUp.myForm_SqlConn;
-		}
-
 		static Form GoToSqlFile()
 		{
 			Form conn = GoToSqlConn();

@@ -134,8 +134,7 @@ namespace webSetup.Install
 				{
 					continue;
 				}
-				// Only a line that is exactly "GO" (upper case, no spaces) splits batches. Text
-				// after the last GO is never run.
+				// Only a line that is exactly "GO" (upper case, no spaces) splits batches.
 				if(strline != "GO")
 				{
 					varSql += strline;
@@ -150,6 +149,11 @@ namespace webSetup.Install
 				}
 			}
 			sr.Close();
+			//最后一个GO之后的语句
+			if(varSql.Trim() != "")
+			{
+				varSqlList.Add(ReplaceConfig(varSql));
+			}
 
 			PostBack("SQL脚本文件加载完毕",false);
 
@@ -175,19 +179,12 @@ namespace webSetup.Install
 			cmd.Connection = Connection;
 			try
 			{
-				try
+				// The first failing batch stops the loop; its exception reaches ExecuteScriptFile,
+				// which reports failure.
+				foreach (string varSql in varSqlList)
 				{
-					// The first failing batch stops the loop; its message is only logged, so
-					// ExecuteScriptFile still reports success.
-					foreach (string varSql in varSqlList)
-					{
-						cmd.CommandText = varSql;
-						cmd.ExecuteNonQuery();
-					}
-				}
-				catch(Exception e1)
-				{
-					PostBack(e1.Message,false);
+					cmd.CommandText = varSql;
+					cmd.ExecuteNonQuery();
 				}
 			}
 			finally
@@ -242,8 +239,8 @@ namespace webSetup.Install
 				DirectoryInfo targetDir=new DirectoryInfo(_SqlAppendConfig_NewDataBasePath);
 				string newFilePath = targetDir.FullName;
 
-				string destinationMdfName	= newFilePath + "\\" +  strMdf.Substring(strMdf.LastIndexOf("\\") + 1 );
-				string destinationLdfName	= newFilePath + "\\" +  strLdf.Substring(strLdf.LastIndexOf("\\") + 1 );
+				string destinationMdfName	= newFilePath + "\\" +  Path.GetFileName(strMdf);
+				string destinationLdfName	= newFilePath + "\\" +  Path.GetFileName(strLdf);
 					
 				destinationMdfName = destinationMdfName.Replace("\\\\", "\\");
 				destinationLdfName = destinationLdfName.Replace("\\\\", "\\");
@@ -284,23 +281,14 @@ namespace webSetup.Install
 			cmd.Connection = Connection;
 			try
 			{
-				try
-				{
-					// The database name and file paths go in as parameters, so they are never
-					// spliced into the SQL text.
-					string sql = "use master  EXEC sp_attach_db @dbname = @dbname, @filename1 = @filename1,  @filename2 = @filename2";
-					cmd.CommandText = sql;
-					cmd.Parameters.AddWithValue("@dbname", _SqlAppendConfig_DataBase ?? string.Empty);
-					cmd.Parameters.AddWithValue("@filename1", strMdf ?? string.Empty);
-					cmd.Parameters.AddWithValue("@filename2", strLdf ?? string.Empty);
-					cmd.ExecuteNonQuery();
-				}
-				catch(Exception e1)
-				{
-					// An attach failure is logged but not rethrown, so the caller still returns
-					// true.
-					PostBack(e1.Message,false);
-				}
+				// The database name and file paths go in as parameters, so they are never
+				// spliced into the SQL text. A failure reaches the caller, which reports it.
+				string sql = "use master  EXEC sp_attach_db @dbname = @dbname, @filename1 = @filename1,  @filename2 = @filename2";
+				cmd.CommandText = sql;
+				cmd.Parameters.AddWithValue("@dbname", _SqlAppendConfig_DataBase ?? string.Empty);
+				cmd.Parameters.AddWithValue("@filename1", strMdf ?? string.Empty);
+				cmd.Parameters.AddWithValue("@filename2", strLdf ?? string.Empty);
+				cmd.ExecuteNonQuery();
 			}
 			finally
 			{

@@ -289,22 +289,27 @@ namespace webSetup.UI {
 			connBuilder.InitialCatalog = "master";
 			mySqlConn.ConnectionString = connBuilder.ConnectionString;
 
+			string strMsg;
 			try {
 				mySqlConn.Open();
-				this.label_Msg.Text = "【" + DateTime.Now.ToString() + "】 SQL连接成功";
+				strMsg = "【" + DateTime.Now.ToString() + "】 SQL连接成功";
 				mySqlConn.Close();
 			}
 			catch (Exception ex) {
 				// The time stamp tells one test result from the next when the message text is the
 				// same.
-				this.label_Msg.Text = "【" + DateTime.Now.ToString() + "】 " + ex.Message;
+				strMsg = "【" + DateTime.Now.ToString() + "】 " + ex.Message;
 			}
 			mySqlConn.Dispose();
 
-			this.button_ConnTest.Enabled = true;
-			this.button_Next.Enabled = true;
-			this.button_Back.Enabled = true;
-			this.button_Close.Enabled = true;
+			// The result and the buttons are set on the form's own thread.
+			this.BeginInvoke(new MethodInvoker(delegate {
+				this.label_Msg.Text = strMsg;
+				this.button_ConnTest.Enabled = true;
+				this.button_Next.Enabled = true;
+				this.button_Back.Enabled = true;
+				this.button_Close.Enabled = true;
+			}));
 		}
 		#endregion
 
