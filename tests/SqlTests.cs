@@ -16,15 +16,9 @@ namespace webSetup.Tests
 	/// </summary>
 	public class SqlTests : Wizard
 	{
-		static readonly string DataSource = "127.0.0.1," + Environment.GetEnvironmentVariable("SQLSERVER_PORT");
-		static readonly string Password = Environment.GetEnvironmentVariable("SQLSERVER_PASSWORD") ?? "webSetup";
-		readonly string DataBase = "db" + Guid.NewGuid().ToString("N");
-
 		public SqlTests()
 		{
-			StartUp.mySqlConfig.DataSource = DataSource;
-			StartUp.mySqlConfig.UserID = "sa";
-			StartUp.mySqlConfig.PassWord = Password;
+			UseSqlStandIn();
 		}
 
 		[Fact]
@@ -94,16 +88,6 @@ namespace webSetup.Tests
 			Assert.False(Get<Button>(conn, "button_Next").Enabled);
 			WaitFor(() => Get<Button>(conn, "button_ConnTest").Enabled);
 			return msg.Text;
-		}
-
-		void UseScript(string folder, string text)
-		{
-			string script = Path.Combine(TempDir, "db.sql");
-			File.WriteAllText(script, text);
-			StartUp.mySqlConfig.boolUseScript = true;
-			StartUp.mySqlConfig.SqlScript.SqlScript = script;
-			StartUp.mySqlConfig.SqlScript.DataBase = DataBase;
-			StartUp.mySqlConfig.SqlScript.DataBasePath = folder;
 		}
 
 		static List<string> Install()

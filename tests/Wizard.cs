@@ -17,6 +17,9 @@ namespace webSetup.Tests
 	public class Wizard : IDisposable
 	{
 		public static readonly string BinDir = Path.GetDirectoryName(typeof(Wizard).Assembly.Location);
+		public static readonly string DataSource = "127.0.0.1," + Environment.GetEnvironmentVariable("SQLSERVER_PORT");
+		public static readonly string Password = Environment.GetEnvironmentVariable("SQLSERVER_PASSWORD") ?? "webSetup";
+		public readonly string DataBase = "db" + Guid.NewGuid().ToString("N");
 		public readonly string TempDir = Path.Combine(Path.GetTempPath(), "webSetup.Tests." + Guid.NewGuid().ToString("N"));
 
 		public Wizard()
@@ -105,6 +108,26 @@ namespace webSetup.Tests
 			Check(StartUp.myForm_License, "checkBox_OK");
 			Click(StartUp.myForm_License, "button_Next");
 			return StartUp.myForm_SqlConn;
+		}
+
+		/// <summary>
+		/// Points the SQL settings at the stand-in that tests/run starts.
+		/// </summary>
+		public static void UseSqlStandIn()
+		{
+			StartUp.mySqlConfig.DataSource = DataSource;
+			StartUp.mySqlConfig.UserID = "sa";
+			StartUp.mySqlConfig.PassWord = Password;
+		}
+
+		public void UseScript(string folder, string text)
+		{
+			string script = Path.Combine(TempDir, "db.sql");
+			File.WriteAllText(script, text);
+			StartUp.mySqlConfig.boolUseScript = true;
+			StartUp.mySqlConfig.SqlScript.SqlScript = script;
+			StartUp.mySqlConfig.SqlScript.DataBase = DataBase;
+			StartUp.mySqlConfig.SqlScript.DataBasePath = folder;
 		}
 
 		public string NewDir(string name)

@@ -150,7 +150,7 @@ namespace webSetup.Install
 				string[] fileList = Directory.GetFiles(sourceDir.FullName);
 				foreach(string f in fileList)
 				{
-					string  destinationFileName  = newFilePath + "\\" +  f.Substring(f.LastIndexOf("\\") + 1 );
+					string  destinationFileName  = newFilePath + "\\" +  Path.GetFileName(f);
 					// Existing files in the target are overwritten without warning.
 					File.Copy(f, destinationFileName.Replace("\\\\", "\\") , true);
 				}
@@ -183,9 +183,8 @@ namespace webSetup.Install
 			string[] strFileNames = Directory.GetFiles(strFromPath);	//得到原目录下的所有文件
 			for( int i=0; i<strFileNames.Length; i++ )
 			{
-				// The file name is the text after the last backslash, e.g. "C:\a\b.txt" gives
-				// "b.txt".
-				string strName = strToPath + "\\" + strFileNames[i].Substring( strFileNames[i].LastIndexOf("\\") + 1 );
+				// The file name is taken by Path.GetFileName, e.g. "C:\a\b.txt" gives "b.txt".
+				string strName = strToPath + "\\" + Path.GetFileName(strFileNames[i]);
 				File.Copy(strFileNames[i], strName.Replace("\\\\", "\\"), true);
 			}
 

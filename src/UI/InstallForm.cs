@@ -136,12 +136,17 @@ namespace webSetup.UI
 		}
 		private void SqlInstall_PostMsg(string Msg,bool Finish)
 		{
+			// Called on the installer's thread; the log and the buttons are changed on the form's
+			// own thread.
+			if(this.InvokeRequired)
+			{
+				this.Invoke(new PostMsgEventHandler(SqlInstall_PostMsg), new object[] { Msg, Finish });
+				return;
+			}
 			textBox_Log.Text += "Sql：【" + System.DateTime.Now.ToString("HH:mm:ss") + "】" + Msg + "\r\n\r\n";
 			// The latest message decides this flag, so a later message flagged false would reset
 			// it.
 			boolFinishSql = Finish;
-			// Called on the installer's thread, yet it changes controls that belong to the UI
-			// thread.
 			this.Finish();
 		}
 
@@ -157,14 +162,18 @@ namespace webSetup.UI
 			}
 			else
 			{
-				// Assigns rather than appends, which overwrites the SQL lines written before it,
-				// including the SQL skip message.
-				textBox_Log.Text = "webSite站点部署已经跳过 \r\n\r\n";
+				// Appends, so the SQL lines written before it stay.
+				textBox_Log.Text += "webSite站点部署已经跳过 \r\n\r\n";
 				boolFinishSite = true;
 			}
 		}
 		private void SiteInstall_PostMsg(string Msg,bool Finish)
 		{
+			if(this.InvokeRequired)
+			{
+				this.Invoke(new PostMsgEventHandler(SiteInstall_PostMsg), new object[] { Msg, Finish });
+				return;
+			}
 			textBox_Log.Text += "Site：【" + System.DateTime.Now.ToString("HH:mm:ss") + "】" + Msg + "\r\n\r\n";
 			boolFinishSite = Finish;
 			this.Finish();
