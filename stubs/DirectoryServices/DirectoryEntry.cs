@@ -112,10 +112,7 @@ namespace System.DirectoryServices
 			ArrayList list = new ArrayList();
 			lock (fileLock)
 			{
-				XmlElement node = Find(Load(), _path, _path.Length);
-				if (node == null)
-					throw new COMException("Path " + string.Join("/", _path) + " not found in the metabase.");
-				foreach (XmlElement child in node.SelectNodes("*[not(self::Property)]"))
+				foreach (XmlElement child in Node().SelectNodes("*[not(self::Property)]"))
 					list.Add(new DirectoryEntry(ChildPath(child.GetAttribute("Name")), child.Name, child));
 			}
 			return list;
@@ -140,13 +137,22 @@ namespace System.DirectoryServices
 				return;
 			lock (fileLock)
 			{
-				XmlElement node = Find(Load(), _path, _path.Length);
-				if (node == null)
-					throw new COMException("Path " + string.Join("/", _path) + " not found in the metabase.");
+				XmlElement node = Node();
 				_class = node.Name;
 				_properties = new PropertyCollection();
 				ReadProperties(node);
 			}
+		}
+
+		/// <summary>
+		/// This entry's element in the metabase file; the caller holds the lock.
+		/// </summary>
+		XmlElement Node()
+		{
+			XmlElement node = Find(Load(), _path, _path.Length);
+			if (node == null)
+				throw new COMException("Path " + string.Join("/", _path) + " not found in the metabase.");
+			return node;
 		}
 
 		void ReadProperties(XmlElement node)
