@@ -3,6 +3,7 @@ using System.DirectoryServices;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using webSetup.Controller;
 using webSetup.Install;
@@ -39,7 +40,8 @@ namespace webSetup.Tests
 			DirectoryEntry dir = new DirectoryEntry("IIS://localhost/w3svc/1/root/shop");
 			Assert.Equal("IIsWebVirtualDir", dir.SchemaClassName);
 			Assert.Equal(NewPath, dir.Properties["Path"].Value);
-			Assert.Equal(true, dir.Properties["AccessWrite"].Value);
+			// Scripts run there, so web clients get no write access.
+			Assert.Equal(false, dir.Properties["AccessWrite"].Value);
 			Assert.Equal("shop", dir.Properties["AppFriendlyName"].Value);
 			Assert.NotNull(dir.Properties["AppRoot"].Value);
 
@@ -57,7 +59,9 @@ namespace webSetup.Tests
 			Assert.Equal("IIsWebServer", site.SchemaClassName);
 			Assert.Equal(":8081:", site.Properties["ServerBindings"].Value);
 			Assert.Equal("shop", site.Properties["ServerComment"].Value);
-			Assert.Equal(NewPath, new DirectoryEntry("IIS://localhost/w3svc/2/root").Properties["Path"].Value);
+			DirectoryEntry root = new DirectoryEntry("IIS://localhost/w3svc/2/root");
+			Assert.Equal(NewPath, root.Properties["Path"].Value);
+			Assert.Equal(false, root.Properties["AccessWrite"].Value);
 
 			Assert.Equal(new[] { "已经有了这样的网站了【:8081:】", "站点【shop】创建失败" }, Install().Skip(4));
 
@@ -71,6 +75,8 @@ namespace webSetup.Tests
 		{
 			UseSqlStandIn();
 			UseScript(NewDir("data"), "CREATE DATABASE [{webSetup_DataBase}]\r\nGO\r\n");
+			List<int> threads = new List<int>();
+			Get<TextBox>(StartUp.myForm_Install, "textBox_Log").TextChanged += delegate { threads.Add(Thread.CurrentThread.ManagedThreadId); };
 			Form page = StartInstall();
 			WaitFor(() => Get<Button>(page, "button_Close").Enabled);
 			Assert.Equal("部署完成", StartUp.myForm_Install.stepTitle);
@@ -79,6 +85,8 @@ namespace webSetup.Tests
 			Assert.Equal(7, Regex.Matches(log, "Site：【..:..:..】").Count);
 			Assert.Contains("】SQL数据库成功安装完毕", log);
 			Assert.Contains("】如有必要，可到【" + NewPath + "】下修改配置文件", log);
+			// The installers' threads post; the log is written on the form's thread.
+			Assert.All(threads, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
 		}
 
 		[Fact]

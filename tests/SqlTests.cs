@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 using webSetup.Controller;
@@ -84,9 +85,15 @@ namespace webSetup.Tests
 		{
 			Label msg = Get<Label>(conn, "label_Msg");
 			msg.Text = "";
+			int thread = 0;
+			EventHandler changed = delegate { thread = Thread.CurrentThread.ManagedThreadId; };
+			msg.TextChanged += changed;
 			Click(conn, "button_ConnTest");
 			Assert.False(Get<Button>(conn, "button_Next").Enabled);
 			WaitFor(() => Get<Button>(conn, "button_ConnTest").Enabled);
+			msg.TextChanged -= changed;
+			// The check runs on a worker thread; its result is shown on the form's thread.
+			Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread);
 			return msg.Text;
 		}
 

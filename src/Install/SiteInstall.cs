@@ -140,19 +140,19 @@ namespace webSetup.Install
 				PostBack("开始拷贝文件到【" + newFilePath + "】");
 				foreach(DirectoryInfo d in dirList)
 				{
-					string destination = newFilePath + "\\" + d.Name;
-					// Backslashes are doubled when the target already ends in one, as in a drive
-					// root "D:\", so "\\" is collapsed back to a single "\".
-					CopyFolder(d.FullName, destination.Replace("\\\\", "\\"));
+					// Path.Combine adds no second separator after a drive root "D:\" and keeps a
+					// share's leading "\\".
+					string destination = Path.Combine(newFilePath, d.Name);
+					CopyFolder(d.FullName, destination);
 				}
 
 				//复制文件
 				string[] fileList = Directory.GetFiles(sourceDir.FullName);
 				foreach(string f in fileList)
 				{
-					string  destinationFileName  = newFilePath + "\\" +  Path.GetFileName(f);
+					string  destinationFileName  = Path.Combine(newFilePath, Path.GetFileName(f));
 					// Existing files in the target are overwritten without warning.
-					File.Copy(f, destinationFileName.Replace("\\\\", "\\") , true);
+					File.Copy(f, destinationFileName , true);
 				}
 
 				PostBack("文件复制完毕");
@@ -184,8 +184,8 @@ namespace webSetup.Install
 			for( int i=0; i<strFileNames.Length; i++ )
 			{
 				// The file name is taken by Path.GetFileName, e.g. "C:\a\b.txt" gives "b.txt".
-				string strName = strToPath + "\\" + Path.GetFileName(strFileNames[i]);
-				File.Copy(strFileNames[i], strName.Replace("\\\\", "\\"), true);
+				string strName = Path.Combine(strToPath, Path.GetFileName(strFileNames[i]));
+				File.Copy(strFileNames[i], strName, true);
 			}
 
 			//迭代，将原目录下的所有文件夹下的文件复制到目标路径下。
@@ -193,9 +193,9 @@ namespace webSetup.Install
 			DirectoryInfo[] dirInfoArray = dirInfo.GetDirectories();//获取原目录下的所有文件夹信息。
 			for( int i=0; i<dirInfoArray.Length; i++ )
 			{
-				string strDir = strToPath + "\\" + dirInfoArray[i].Name;
+				string strDir = Path.Combine(strToPath, dirInfoArray[i].Name);
 				// Recursion depth follows the depth of the source tree.
-				CopyFolder(dirInfoArray[i].FullName, strDir.Replace("\\\\", "\\"));
+				CopyFolder(dirInfoArray[i].FullName, strDir);
 			}
 		}
 		#region 虚拟目录操作
@@ -214,7 +214,7 @@ namespace webSetup.Install
 			vdir.Name = strVirDir;
 			vdir.Path = strPath;
 			vdir.AppFriendlyName = strVirDir;
-			vdir.AccessWrite = true;
+			vdir.AccessWrite = false;
 			vdir.AccessScript = true;
 
 			string site = string.Format("IIS://{0}/w3svc/{1}", _hostname, strSiteNum );
@@ -287,7 +287,7 @@ namespace webSetup.Install
 					_dir.AccessWrite = (bool)child.Properties["AccessWrite"][0];
 
 					_dir.AnonymousUserName = (string)child.Properties["AnonymousUserName"][0];
-					_dir.AnonymousUserPass = (string)child.Properties["AnonymousUserName"][0];
+					_dir.AnonymousUserPass = (string)child.Properties["AnonymousUserPass"][0];
 
 					//身份验证
 					_dir.AuthBasic = (bool)child.Properties["AuthBasic"][0];
@@ -399,7 +399,7 @@ namespace webSetup.Install
 
 			rootDir.Properties["AppFriendlyName"][0]="Default Application"; //IIS应用程序名
 			rootDir.Properties["AccessRead"][0] = true;
-			rootDir.Properties["AccessWrite"][0]= true;
+			rootDir.Properties["AccessWrite"][0]= false;
 			rootDir.Properties["AccessScript"][0] = true;
 			// Allows ".." in ASP include paths for this site.
 			rootDir.Properties["AspEnableParentPaths"][0] = true;

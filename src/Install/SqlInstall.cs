@@ -239,11 +239,8 @@ namespace webSetup.Install
 				DirectoryInfo targetDir=new DirectoryInfo(_SqlAppendConfig_NewDataBasePath);
 				string newFilePath = targetDir.FullName;
 
-				string destinationMdfName	= newFilePath + "\\" +  Path.GetFileName(strMdf);
-				string destinationLdfName	= newFilePath + "\\" +  Path.GetFileName(strLdf);
-					
-				destinationMdfName = destinationMdfName.Replace("\\\\", "\\");
-				destinationLdfName = destinationLdfName.Replace("\\\\", "\\");
+				string destinationMdfName	= Path.Combine(newFilePath, Path.GetFileName(strMdf));
+				string destinationLdfName	= Path.Combine(newFilePath, Path.GetFileName(strLdf));
 				// The data and log files are copied to the same directory, overwriting any files
 				// of the same name.
 				File.Copy(strMdf, destinationMdfName, true);

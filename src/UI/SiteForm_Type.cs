@@ -394,7 +394,9 @@ namespace webSetup.UI
 					// without the other.
 					comboBox_SiteNum.Items.Add(child.Name);
 				}
+				child.Dispose();
 			}
+			newEntry.Dispose();
 		}
 		#endregion
 	

@@ -14,7 +14,7 @@ namespace System.DirectoryServices
 	/// <summary>
 	/// One entry of the metabase, addressed by its path below "IIS://host/".
 	/// </summary>
-	public class DirectoryEntry
+	public class DirectoryEntry : IDisposable
 	{
 		static readonly object fileLock = new object();
 		readonly string[] _path;
@@ -105,6 +105,14 @@ namespace System.DirectoryServices
 				}
 				doc.Save(FileName);
 			}
+		}
+
+		/// <summary>
+		/// Drops the values read or set and not committed; a later use reads the metabase again.
+		/// </summary>
+		public void Dispose()
+		{
+			_properties = null;
 		}
 
 		internal IEnumerable ChildEntries()
