@@ -156,7 +156,7 @@ namespace webSetup.Tests
 			Click(conn, "button_Next");
 			Form site = StartUp.myForm_SiteType;
 			Set(site, "textBox_FilePath", TempDir);
-			Check(site, "radioButton_Type2");
+			Check(site, "radioButton_NewSite");
 			Set(site, "textBox_Port", "");
 			Assert.Equal("请填写新建的 站点端口。   ", ClickAnswering(site, "button_Next", DialogResult.OK));
 			Set(site, "textBox_Port", "8081");

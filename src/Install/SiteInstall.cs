@@ -52,7 +52,7 @@ namespace webSetup.Install
 		{
 			string strPath = "";
 			// strPath comes back empty when this returns false; only use it after a true result.
-			bool boolCopyFile = filepathFormat(ref strPath);
+			bool boolCopyFile = PrepareFilePath(ref strPath);
 			if(boolCopyFile)
 			{
 				PostBack("实际物理目录【" + strPath + "】");
@@ -110,7 +110,7 @@ namespace webSetup.Install
 		/// </summary>
 		/// <param name="strPath">通过参数返回,实际物理路径</param>
 		/// <returns></returns>
-		bool filepathFormat(ref string strPath)
+		bool PrepareFilePath(ref string strPath)
 		{
 			// The source directory must exist even when no copy is made, because it then becomes
 			// the site's physical path.
@@ -362,7 +362,7 @@ namespace webSetup.Install
 		bool CreateWebSite(WebSiteInfo siteInfo)
 		{
 			// A false result means another site already uses exactly the same binding string.
-			bool hasIt = EnsureSiteEnavaible(siteInfo.BindString);
+			bool hasIt = EnsureSiteAvailable(siteInfo.BindString);
 			if (!hasIt)
 			{
 				PostBack("已经有了这样的网站了【" + siteInfo.BindString + "】");
@@ -411,7 +411,7 @@ namespace webSetup.Install
 
     
 		// return true if no site uses this bind string
-		private bool EnsureSiteEnavaible(string bindStr)
+		private bool EnsureSiteAvailable(string bindStr)
 		{
 		
 			string site = string.Format("IIS://{0}/w3svc", _hostname);

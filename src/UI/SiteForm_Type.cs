@@ -24,8 +24,8 @@ namespace webSetup.UI
 		private System.Windows.Forms.CheckBox checkBox_Copy;
 		private System.Windows.Forms.TextBox textBox_NewPath;
 		private System.Windows.Forms.GroupBox groupBox_SiteType;
-		private System.Windows.Forms.RadioButton radioButton_Type1;
-		private System.Windows.Forms.RadioButton radioButton_Type2;
+		private System.Windows.Forms.RadioButton radioButton_VirDir;
+		private System.Windows.Forms.RadioButton radioButton_NewSite;
 		private System.Windows.Forms.ComboBox comboBox_Site;
 		private System.Windows.Forms.Label label_VirDir;
 		private System.Windows.Forms.TextBox textBox_VirDir;
@@ -92,8 +92,8 @@ namespace webSetup.UI
 			this.label_Site = new System.Windows.Forms.Label();
 			this.textBox_VirDir = new System.Windows.Forms.TextBox();
 			this.comboBox_Site = new System.Windows.Forms.ComboBox();
-			this.radioButton_Type2 = new System.Windows.Forms.RadioButton();
-			this.radioButton_Type1 = new System.Windows.Forms.RadioButton();
+			this.radioButton_NewSite = new System.Windows.Forms.RadioButton();
+			this.radioButton_VirDir = new System.Windows.Forms.RadioButton();
 			this.label_VirDir = new System.Windows.Forms.Label();
 			this.textBox_FilePath = new System.Windows.Forms.TextBox();
 			this.textBox_NewPath = new System.Windows.Forms.TextBox();
@@ -179,8 +179,8 @@ namespace webSetup.UI
 			this.groupBox_SiteType.Controls.Add(this.label_Site);
 			this.groupBox_SiteType.Controls.Add(this.textBox_VirDir);
 			this.groupBox_SiteType.Controls.Add(this.comboBox_Site);
-			this.groupBox_SiteType.Controls.Add(this.radioButton_Type2);
-			this.groupBox_SiteType.Controls.Add(this.radioButton_Type1);
+			this.groupBox_SiteType.Controls.Add(this.radioButton_NewSite);
+			this.groupBox_SiteType.Controls.Add(this.radioButton_VirDir);
 			this.groupBox_SiteType.Controls.Add(this.label_VirDir);
 			this.groupBox_SiteType.Location = new System.Drawing.Point(16, 10);
 			this.groupBox_SiteType.Name = "groupBox_SiteType";
@@ -248,21 +248,21 @@ namespace webSetup.UI
 			this.comboBox_Site.Size = new System.Drawing.Size(160, 20);
 			this.comboBox_Site.TabIndex = 3;
 			// 
-			// radioButton_Type2
+			// radioButton_NewSite
 			// 
-			this.radioButton_Type2.Location = new System.Drawing.Point(16, 64);
-			this.radioButton_Type2.Name = "radioButton_Type2";
-			this.radioButton_Type2.TabIndex = 1;
-			this.radioButton_Type2.Text = "创建全新站点";
-			this.radioButton_Type2.CheckedChanged += new System.EventHandler(this.radioButton_Type2_CheckedChanged);
+			this.radioButton_NewSite.Location = new System.Drawing.Point(16, 64);
+			this.radioButton_NewSite.Name = "radioButton_NewSite";
+			this.radioButton_NewSite.TabIndex = 1;
+			this.radioButton_NewSite.Text = "创建全新站点";
+			this.radioButton_NewSite.CheckedChanged += new System.EventHandler(this.radioButton_NewSite_CheckedChanged);
 			// 
-			// radioButton_Type1
+			// radioButton_VirDir
 			// 
-			this.radioButton_Type1.Location = new System.Drawing.Point(16, 16);
-			this.radioButton_Type1.Name = "radioButton_Type1";
-			this.radioButton_Type1.TabIndex = 0;
-			this.radioButton_Type1.Text = "添加虚拟目录";
-			this.radioButton_Type1.CheckedChanged += new System.EventHandler(this.radioButton_Type1_CheckedChanged);
+			this.radioButton_VirDir.Location = new System.Drawing.Point(16, 16);
+			this.radioButton_VirDir.Name = "radioButton_VirDir";
+			this.radioButton_VirDir.TabIndex = 0;
+			this.radioButton_VirDir.Text = "添加虚拟目录";
+			this.radioButton_VirDir.CheckedChanged += new System.EventHandler(this.radioButton_VirDir_CheckedChanged);
 			// 
 			// label_VirDir
 			// 
@@ -353,14 +353,14 @@ namespace webSetup.UI
 		/// handlers call back into this method, but setting Checked to the value it already has
 		/// raises no CheckedChanged, so the calls stop.
 		/// </summary>
-		private void SiteinstallTyp( bool boolUseVirDir )
+		private void SetSiteInstallType( bool boolUseVirDir )
 		{
-			this.radioButton_Type1.Checked = boolUseVirDir;
+			this.radioButton_VirDir.Checked = boolUseVirDir;
 			this.comboBox_Site.Enabled = boolUseVirDir;
 			this.label_VirDir.Enabled = boolUseVirDir;
 			this.textBox_VirDir.Enabled = boolUseVirDir;
 
-			this.radioButton_Type2.Checked = ! boolUseVirDir;
+			this.radioButton_NewSite.Checked = ! boolUseVirDir;
 			this.label_Site.Enabled = ! boolUseVirDir;
 			this.textBox_Site.Enabled = ! boolUseVirDir;
 			this.label_Port.Enabled = ! boolUseVirDir;
@@ -375,19 +375,19 @@ namespace webSetup.UI
 		{
 			// This always reads the metabase of the local machine's IIS.
 			string strMetaPath = string.Format("IIS://{0}/w3svc", "localhost");
-			DirectoryEntry newEntry = new DirectoryEntry(strMetaPath);
-			foreach(DirectoryEntry child in newEntry.Children)
+			DirectoryEntry siteEntry = new DirectoryEntry(strMetaPath);
+			foreach(DirectoryEntry child in siteEntry.Children)
 			{
 				// Only web server entries become choices; other children of w3svc are skipped.
 				if(child.SchemaClassName == "IIsWebServer")
 				{
 					// 取出该站点的 IP、端口绑定情况,将端口取出来：如下所示：
 					// ":80:" ==> "80"
-					string strbing = child.Properties["ServerBindings"].Value.ToString();
+					string strBinding = child.Properties["ServerBindings"].Value.ToString();
 					// Only a port that sits between two colons is rewritten, with the colons
 					// dropped; for example ":80:" becomes "80".
-					strbing = Regex.Replace(strbing, ":(?<port>\\d+):", "${port}");
-					comboBox_Site.Items.Add(child.Properties["ServerComment"].Value + "【"+strbing+"】");
+					strBinding = Regex.Replace(strBinding, ":(?<port>\\d+):", "${port}");
+					comboBox_Site.Items.Add(child.Properties["ServerComment"].Value + "【"+strBinding+"】");
 					// This list is kept index-aligned with comboBox_Site. Both are filled in the
 					// same loop, so item i of one matches item i of the other. The site number is
 					// later read by comboBox_Site.SelectedIndex, so never add to or sort one list
@@ -396,15 +396,15 @@ namespace webSetup.UI
 				}
 				child.Dispose();
 			}
-			newEntry.Dispose();
+			siteEntry.Dispose();
 		}
 		#endregion
 	
 		private void SiteForm_Type_Load(object sender, System.EventArgs e)
 		{
 			//判断部署类型
-			this.SiteinstallTyp( StartUp.mySiteConfig.boolUseVirDir );
-			// This runs after SiteinstallTyp so the skip/deploy choice decides whether the whole
+			this.SetSiteInstallType( StartUp.mySiteConfig.boolUseVirDir );
+			// This runs after SetSiteInstallType so the skip/deploy choice decides whether the whole
 			// panel is enabled, regardless of the type fields.
 			this.radioButton_Site.Checked = StartUp.boolInstall_Site;
 			this.panel_Site.Enabled = StartUp.boolInstall_Site;
@@ -425,16 +425,16 @@ namespace webSetup.UI
 			this.textBox_NewPath.Text = webSetup.Controller.StartUp.mySiteConfig.NewFilePath;
 		}
 
-		private void radioButton_Type1_CheckedChanged(object sender, System.EventArgs e)
+		private void radioButton_VirDir_CheckedChanged(object sender, System.EventArgs e)
 		{
-			this.SiteinstallTyp( this.radioButton_Type1.Checked );
+			this.SetSiteInstallType( this.radioButton_VirDir.Checked );
 		}
 	
 
-		private void radioButton_Type2_CheckedChanged(object sender, System.EventArgs e)
+		private void radioButton_NewSite_CheckedChanged(object sender, System.EventArgs e)
 		{
-			// Type2 being checked means a new site, so the flag passed is the negation.
-			this.SiteinstallTyp( ! this.radioButton_Type2.Checked );
+			// A checked radioButton_NewSite means a new site, so the flag passed is the negation.
+			this.SetSiteInstallType( ! this.radioButton_NewSite.Checked );
 		}
 
 		/// <summary>
@@ -515,9 +515,9 @@ namespace webSetup.UI
 					webSetup.Controller.StartUp.mySiteConfig.NewFilePath = this.textBox_NewPath.Text.Trim();
 
 					//用虚拟目录
-					webSetup.Controller.StartUp.mySiteConfig.boolUseVirDir = this.radioButton_Type1.Checked;
+					webSetup.Controller.StartUp.mySiteConfig.boolUseVirDir = this.radioButton_VirDir.Checked;
 					//使用虚拟目录
-					if ( radioButton_Type1.Checked )
+					if ( radioButton_VirDir.Checked )
 					{
 						//检查虚拟目录信息
 						bool boolVir = VirCheck();

@@ -263,8 +263,8 @@ namespace webSetup.UI {
 			this.button_Close.Enabled = false;
 			// The test runs on its own thread so that Open() waiting for a slow or missing server
 			// does not freeze the form.
-			System.Threading.Thread thReadCurObjID = new System.Threading.Thread(new System.Threading.ThreadStart(this.SqlConn_Check));
-			thReadCurObjID.Start();
+			System.Threading.Thread thConnTest = new System.Threading.Thread(new System.Threading.ThreadStart(this.SqlConn_Check));
+			thConnTest.Start();
 		}
 
 

@@ -499,7 +499,7 @@ namespace webSetup.UI
 		{
 			// Fires both when this button is checked and when it is unchecked. Both cases forward
 			// the current state, so the Script side follows whatever radio button changed.
-			this.SqlinstallTyp(radioButton_Script.Checked);
+			this.SetSqlInstallType(radioButton_Script.Checked);
 		}
 		/// <summary>
 		/// 附加现有数据库
@@ -508,7 +508,7 @@ namespace webSetup.UI
 		{
 			// The handler passes the negation so the argument always means "use script".
 			// Unchecking Append therefore selects Script, and checking it selects Append.
-			this.SqlinstallTyp(!radioButton_Append.Checked);
+			this.SetSqlInstallType(!radioButton_Append.Checked);
 		}
 
 		/// <summary>
@@ -603,7 +603,7 @@ namespace webSetup.UI
 		/// <summary>
 		/// 设置SQL安装方式
 		/// </summary>
-		private void SqlinstallTyp(bool boolUseScript)
+		private void SetSqlInstallType(bool boolUseScript)
 		{
 			// Setting one radio button re-raises CheckedChanged on the other, which calls back
 			// here with the same value. The recursion stops because WinForms raises no event when
@@ -620,7 +620,7 @@ namespace webSetup.UI
 		private void SqlForm_File_Load(object sender, System.EventArgs e)
 		{
 			//安装方式
-			this.SqlinstallTyp(StartUp.mySqlConfig.boolUseScript);
+			this.SetSqlInstallType(StartUp.mySqlConfig.boolUseScript);
 			//SQL脚本
 			this.textBox_Script.Text = StartUp.mySqlConfig.SqlScript.SqlScript;
 			this.textBox_ScriptDataBase.Text = StartUp.mySqlConfig.SqlScript.DataBase;
