@@ -1,7 +1,3 @@
-using System.Data.SqlClient;
-using System.Windows.Forms;
-using System.DirectoryServices;
-
 namespace webSetup.Base
 {
     /// <summary>

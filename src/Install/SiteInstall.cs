@@ -52,8 +52,7 @@ namespace webSetup.Install
 		{
 			string strPath = "";
 			// strPath comes back empty when this returns false; only use it after a true result.
-			bool boolCopyFile = PrepareFilePath(ref strPath);
-			if(boolCopyFile)
+			if(PrepareFilePath(ref strPath))
 			{
 				PostBack("实际物理目录【" + strPath + "】");
 
@@ -362,8 +361,7 @@ namespace webSetup.Install
 		bool CreateWebSite(WebSiteInfo siteInfo)
 		{
 			// A false result means another site already uses exactly the same binding string.
-			bool hasIt = EnsureSiteAvailable(siteInfo.BindString);
-			if (!hasIt)
+			if (!EnsureSiteAvailable(siteInfo.BindString))
 			{
 				PostBack("已经有了这样的网站了【" + siteInfo.BindString + "】");
 				
@@ -437,16 +435,14 @@ namespace webSetup.Install
 
 			string site = string.Format("IIS://{0}/w3svc", _hostname);
 			DirectoryEntry siteEntry = new DirectoryEntry(site);
-			string strtemp;
 			foreach(DirectoryEntry child in siteEntry.Children)
 			{
 				if(child.SchemaClassName == "IIsWebServer")
 				{
 					//获取当前网站站点
-					strtemp = child.Name.ToString();
 					// Site names are assumed to be numeric; a non-numeric name throws
 					// FormatException.
-					existIds.Add  (Convert.ToInt32( strtemp)); 
+					existIds.Add  (Convert.ToInt32( child.Name)); 
 				}
 			}
 			existIds.Sort(); 

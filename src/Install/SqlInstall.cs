@@ -16,12 +16,10 @@ namespace webSetup.Install
 		{
 			get
 			{
-				string varConnString = "";
 				// Always connects to master with SQL authentication, since the target database may
 				// not exist yet.
-				varConnString = string.Format("packet size=4096;data source={0};user id={1};password={2};persist security info=False;initial catalog=master",
+				return string.Format("packet size=4096;data source={0};user id={1};password={2};persist security info=False;initial catalog=master",
 					_DataSource , _UserID, _PassWord);
-				return varConnString;
 			}
 		}
 		private SqlConnection Connection

@@ -502,10 +502,9 @@ namespace webSetup.UI
 			if( this.radioButton_Site.Checked )
 			{
 				//检查文件信息
-				bool boolDir = DirCheck();
 				// On failure a message has already been shown and nothing is saved. The user stays
 				// on this step.
-				if(boolDir)
+				if(DirCheck())
 				{
 					//部署文件目录
 					webSetup.Controller.StartUp.mySiteConfig.FilePath = this.textBox_FilePath.Text.Trim();
@@ -520,10 +519,9 @@ namespace webSetup.UI
 					if ( radioButton_VirDir.Checked )
 					{
 						//检查虚拟目录信息
-						bool boolVir = VirCheck();
 						// VirCheck guarantees SelectedIndex is not -1, so indexing
 						// comboBox_SiteNum here is in range.
-						if ( boolVir )
+						if ( VirCheck() )
 						{
 							//选择的站点编号
 							webSetup.Controller.StartUp.mySiteConfig.VirDirConfig.SiteNum = this.comboBox_SiteNum.Items[this.comboBox_Site.SelectedIndex].ToString();
@@ -541,8 +539,7 @@ namespace webSetup.UI
 					else
 					{
 						//检查站点信息
-						bool boolNew = NewSiteCheck();
-						if(boolNew)
+						if(NewSiteCheck())
 						{
 							//新的站点名称
 							webSetup.Controller.StartUp.mySiteConfig.NewSiteConfig.SiteName = this.textBox_Site.Text.Trim();
